@@ -637,11 +637,13 @@ namespace SpellViewer.ViewModel
         public void UpdateComponents()
         {
             NotifyPropertyChanged("Components");
+            NotifyPropertyChanged("DisplayComponents");
         }
 
         public void UpdateErrata()
         {
             NotifyPropertyChanged("ErrataList");
+            NotifyPropertyChanged("DisplayErrata");
             NotifyPropertyChanged("DisplayErrataFlag");
         }
 

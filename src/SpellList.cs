@@ -716,9 +716,11 @@ namespace SpellViewer.ViewModel
 			}
 			Spells.Add(s);
 			SelectedSpell = s;
-			// m_config is dereferenced without a null check, so this is only reached on a list
-			// that has a config, that is, one that is not read-only.
-			m_config.Spells.Add(s.ID);
+			// The read-only master list has no config.
+			if (null != m_config)
+			{
+				m_config.Spells.Add(new SpellConfigSection(s.ID));
+			}
 			UpdateConfig();
 
 			return true;
@@ -742,7 +744,8 @@ namespace SpellViewer.ViewModel
 			}
 
 			// If the removed spell was selected, selection moves to the one before it, clamped to
-			// 0; for example, removing selected index 2 of five selects index 1.
+			// 0; for example, removing selected index 2 of five selects index 1. Otherwise it
+			// moves to the spell that took the removed one's place, or the last one.
 			int backupSelectPos = Spells.IndexOf(s);
 			if (SelectedSpell == s)
 			{
@@ -756,7 +759,7 @@ namespace SpellViewer.ViewModel
 			Spells.Remove(s);
 			if (Spells.Count > 0)
 			{
-				SelectedSpell = Spells[backupSelectPos];
+				SelectedSpell = Spells[Math.Min(backupSelectPos, Spells.Count - 1)];
 			}
 			else
 			{
@@ -978,7 +981,7 @@ namespace SpellViewer.ViewModel
 			set
 			{
 				m_filterPreparedFlag = value;
-				NotifyPropertyChanged("FilterPrepared");
+				NotifyPropertyChanged("FilterPreparedFlag");
 				ApplyPreparedFilter();
 			}
 		}
@@ -1096,8 +1099,13 @@ namespace SpellViewer.ViewModel
 			ConfigManager.DeleteSpellList(m_config);
 		}
 
+		/// <summary>
+		/// Rebuilds the saved copy from the list as it is now, under the same key, so that it
+		/// follows edited and renamed spells.
+		/// </summary>
 		public void RefreshConfig()
 		{
+			SetDefaultSpellbookConfig(false);
 		}
 		#endregion
 	}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SpellViewer
+{
+	public partial class App : Application
+	{
+	}
+}
