@@ -771,6 +771,8 @@ namespace SpellViewer.ViewModel
 			{
 				m_config.Spells.Remove(s.ID);
 			}
+			// A prepared spell must be on the list, so it goes too.
+			RemovePreparedSpell(s);
 
 			// RemoveInnateSpell saves the config itself when it finds the innate entry, so
 			// UpdateConfig is called here only in the other case.

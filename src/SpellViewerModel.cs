@@ -112,7 +112,6 @@ namespace SpellViewer.ViewModel
 			if (null == s) return;
 			foreach (SpellList l in SpellLists)
 			{
-				l.RemovePreparedSpell(s);
 				l.RemoveSpell(s);
 			}
 			foreach (CharacterClass c in s.Classes.ToList())
