@@ -10,34 +10,20 @@ namespace SpellViewer.ViewModel
 	/// A class or subclass in the class tree, with the spells on its list. The link to a spell
 	/// is kept on both sides: the class's SpellList and the spell's Classes.
 	/// </summary>
-	public class CharacterClass : BaseViewModel
+	public class CharacterClass : FilterEntry
 	{
 		#region Private Members
 
-		private string m_name;
 		private string m_parentPath;
 		private CharacterClass m_parent;
 		private ObservableCollection<CharacterClass> m_children;
 		private ObservableCollection<Spell> m_spellList;
 		private bool? m_isChecked = false;
-		private bool m_isVisible = true;
 		private bool m_isRoot;
-		private bool m_isHomebrew;
-		private bool m_isUnearthedArcana;
 
 		#endregion // Private Members
 
 		#region Public Properties
-
-		public string Name
-		{
-			get { return m_name; }
-			set
-			{
-				m_name = value;
-				NotifyPropertyChanged("Name");
-			}
-		}
 
 		/// <summary>
 		/// The names from the root down to this class, such as "Cleric/Life Domain".
@@ -84,22 +70,6 @@ namespace SpellViewer.ViewModel
 			}
 		}
 
-		public bool IsVisible
-		{
-			get { return m_isVisible; }
-			set
-			{
-				m_isVisible = value;
-				NotifyPropertyChanged("IsVisible");
-			}
-		}
-
-		public bool IsHomebrew { get { return m_isHomebrew; } }
-
-		public bool IsUnearthedArcana { get { return m_isUnearthedArcana; } }
-
-		public Action Function { get; set; }
-
 		#endregion // Public Properties
 
 		#region Constructors
@@ -109,12 +79,10 @@ namespace SpellViewer.ViewModel
 		/// <param name="spellIds">The IDs of the class's spells, found in Defaults.Spells.</param>
 		public CharacterClass(string name, string parentPath, List<CharacterClass> children, List<string> spellIds,
 			bool isRoot, bool isHomebrew, bool isUnearthedArcana)
+			: base(name, isHomebrew, isUnearthedArcana)
 		{
-			m_name = name;
 			m_parentPath = parentPath;
 			m_isRoot = isRoot;
-			m_isHomebrew = isHomebrew;
-			m_isUnearthedArcana = isUnearthedArcana;
 			m_children = new ObservableCollection<CharacterClass>();
 			m_children.CollectionChanged += OnChildrenChanged;
 			foreach (CharacterClass c in children)
@@ -193,7 +161,7 @@ namespace SpellViewer.ViewModel
 		{
 			foreach (CharacterClass c in GetAllChildren())
 			{
-				c.IsVisible = (showAll || c.IsRoot) && (showHomebrew || !c.IsHomebrew) && (showUnearthedArcana || !c.IsUnearthedArcana);
+				c.IsVisible = (showAll || c.IsRoot) && c.ShownWith(showHomebrew, showUnearthedArcana);
 				if (!c.IsVisible && c.IsChecked == true) c.IsChecked = false;
 			}
 		}
@@ -211,11 +179,6 @@ namespace SpellViewer.ViewModel
 				}
 				c.SpellList.Clear();
 			}
-		}
-
-		public override string ToString()
-		{
-			return Name;
 		}
 
 		#endregion // Public Methods
