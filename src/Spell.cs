@@ -421,10 +421,15 @@ namespace SpellViewer.ViewModel
                   s.Ritual, s.Description, s.HigherLevel, s.Material, s.School,
                   new ObservableCollection<SpellComponent>(s.Components),
                   s.SourceMaterial,
-                  new List<Errata>(s.ErrataList));
-            // This is set after Initialize because Initialize resets Classes to an empty
-            // collection.
-            this.Classes = s.Classes; // don't need to clone these, they are persisted
+                  s.ErrataList.Select(e => new Errata(e.Month, e.Year, e.Text, null)).ToList());
+            // This is done after Initialize because Initialize resets Classes to an empty
+            // collection. The copy is linked to each class on both sides, as classes save
+            // their spells.
+            foreach (CharacterClass c in s.Classes)
+            {
+                AddClass(c);
+                c.AddSpell(this);
+            }
         }
 
         public Spell()
@@ -516,10 +521,10 @@ namespace SpellViewer.ViewModel
 
         private string FormatDescriptionForXML()
         {
-            // Newlines are stored as a literal backslash followed by n, and
+            // Newlines, "\r\n" or "\n", are stored as a literal backslash followed by n, and
             // FormatDescriptionFromXML turns them back into newlines. For example, "a" newline "b"
             // is stored as a\nb.
-            return this.Description.Replace("\n", @"\n");
+            return this.Description.Replace("\r\n", "\n").Replace("\n", @"\n");
         }
 
         private XElement ConvertComponentsToXML()
@@ -669,12 +674,14 @@ namespace SpellViewer.ViewModel
             if (!Classes.Contains(c))
             {
                 Classes.Add(c);
+                NotifyPropertyChanged("ClassesToString");
             }
         }
 
         internal void RemoveClass(CharacterClass c)
         {
             if(Classes.Contains(c)) Classes.Remove(c);
+            NotifyPropertyChanged("ClassesToString");
         }
 
         #endregion // Public Methods

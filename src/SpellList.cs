@@ -415,53 +415,51 @@ namespace SpellViewer.ViewModel
 			#region Slots
 
 			SpellSlots = new ObservableCollection<SpellSlotCounter>();
+			//  Must have the right number of slots,
+			//  so quick-check first; a wrong count gets the default values below.
+			if (null != slots && slots.Elements().Count() != 9)
+			{
+				MessageBox.Show("There was an error loading the spell slots, and they have been reset.");
+				slots = null;
+			}
 			if (null != slots)
 			{
-				//  Must have the right number of slots,
-				//  so quick-check first:
-				if (slots.Elements().Count() != 9)
+				// Runs from 1 to 9, so element i - 1 is read; the count check above keeps the
+				// index in range.
+				for (int i = 1; i <= 9; i++)
 				{
-					MessageBox.Show("There was an error loading the spell slots, and they have been reset.");
-				}
-				else
-				{
-					// Runs from 1 to 9, so element i - 1 is read; the count check above keeps the
-					// index in range.
-					for (int i = 1; i <= 9; i++)
+					var slot = slots.Elements().ToList()[i - 1];
+					string id = (null != slot.Element("id")) ? slot.Element("id").Value : null;
+					string current = (null != slot.Element("current")) ? slot.Element("current").Value : null;
+					string max = (null != slot.Element("max")) ? slot.Element("max").Value : null;
+
+					int curInt;
+					int maxInt;
+
+					// One bad slot resets all nine to zero and the break discards any slots
+					// already read, so slots are never half imported.
+					if (id == null || current == null || max == null || !int.TryParse(current, out curInt) || !int.TryParse(max, out maxInt))
 					{
-						var slot = slots.Elements().ToList()[i - 1];
-						string id = (null != slot.Element("id")) ? slot.Element("id").Value : null;
-						string current = (null != slot.Element("current")) ? slot.Element("current").Value : null;
-						string max = (null != slot.Element("max")) ? slot.Element("max").Value : null;
-
-						int curInt;
-						int maxInt;
-
-						// One bad slot resets all nine to zero and the break discards any slots
-						// already read, so slots are never half imported.
-						if (id == null || current == null || max == null || !int.TryParse(current, out curInt) || !int.TryParse(max, out maxInt))
+						MessageBox.Show("There was an error loading the spell slots, and they have been reset.");
+						//  Set default values and stop loading
+						SpellSlots = new ObservableCollection<SpellSlotCounter>()
 						{
-							MessageBox.Show("There was an error loading the spell slots, and they have been reset.");
-							//  Set default values and stop loading
-							SpellSlots = new ObservableCollection<SpellSlotCounter>()
-							{
-								new SpellSlotCounter(SetSpellSlotsConfig,"1st-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"2nd-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"3rd-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"4th-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"5th-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"6th-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"7th-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"8th-Level",0,0),
-								new SpellSlotCounter(SetSpellSlotsConfig,"9th-Level",0,0)
-							};
-							break;
-						}
-						else
-						{
-							var s = new SpellSlotCounter(SetSpellSlotsConfig,id, curInt, maxInt);
-							SpellSlots.Add(s);
-						}
+							new SpellSlotCounter(SetSpellSlotsConfig,"1st-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"2nd-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"3rd-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"4th-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"5th-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"6th-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"7th-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"8th-Level",0,0),
+							new SpellSlotCounter(SetSpellSlotsConfig,"9th-Level",0,0)
+						};
+						break;
+					}
+					else
+					{
+						var s = new SpellSlotCounter(SetSpellSlotsConfig,id, curInt, maxInt);
+						SpellSlots.Add(s);
 					}
 				}
 			}
@@ -852,6 +850,7 @@ namespace SpellViewer.ViewModel
 			if (null != toRemove)
 			{
 				PreparedSpells.Remove(toRemove);
+				if (FilterPreparedFlag) ApplyPreparedFilter();
 				//  Remove from config
 				SpellConfigSection sec = m_config.Prepared[toRemove.ID];
 				if (null != sec)
@@ -990,7 +989,8 @@ namespace SpellViewer.ViewModel
 
 		private void ApplyPreparedFilter()
 		{
-			// Re-runs FilterByPrepared over the whole view after the flag changes.
+			// Re-runs FilterByPrepared over the whole view after the flag or the prepared spells
+			// change.
 			CVS_SpellList.Refresh();
 		}
 

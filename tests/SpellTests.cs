@@ -13,7 +13,8 @@ namespace SpellViewer.Tests
 		public void ToXMLWritesComponentsMaterialClassesAndErrata()
 		{
 			Spell fireball = Spell("fireball");
-			fireball.Description = "Line one\nLine two";
+			// The spell editor's box breaks lines with "\r\n".
+			fireball.Description = "Line one\r\nLine two\nLine three";
 			fireball.ErrataList.Add(new Errata("May", "2019", "Errata text", fireball));
 
 			XElement x = fireball.ToXML();
@@ -24,12 +25,27 @@ namespace SpellViewer.Tests
 			Assert.Equal("false", x.Element("IsRitual").Value);
 			Assert.Equal(new[] { "Verbal", "Somatic", "Material" }, x.Element("Components").Elements("Component").Select(e => e.Value));
 			Assert.Equal("a tiny ball of bat guano and sulfur", x.Element("Materials").Value);
-			Assert.Equal(@"Line one\nLine two", x.Element("Description").Value);
+			Assert.Equal(@"Line one\nLine two\nLine three", x.Element("Description").Value);
 			Assert.Equal("Player's Handbook", x.Element("Source").Value);
 			XElement errata = x.Element("ErrataList").Elements("Errata").Single();
 			Assert.Equal(new[] { "May", "2019", "Errata text" }, errata.Elements().Select(e => e.Value));
 			Assert.Equal(new[] { "Sorcerer", "Wizard", "Cleric/Light Domain", "Warlock/The Fiend" }.OrderBy(s => s),
 				x.Element("Classes").Elements("Class").Select(e => e.Value).OrderBy(s => s));
+		}
+
+		[Fact]
+		public void ADuplicateIsLinkedToTheClassesAndHasErrataOfItsOwn()
+		{
+			Spell missile = Spell("magic_missile");
+			Spell copy = new Spell(missile);
+
+			Assert.NotSame(missile.Classes, copy.Classes);
+			Assert.Equal(missile.Classes, copy.Classes);
+			Assert.All(copy.Classes, c => Assert.Contains(copy, c.SpellList));
+
+			copy.ErrataList[0].Text = "Changed";
+			Assert.NotEqual("Changed", missile.ErrataList[0].Text);
+			Assert.Same(copy, copy.ErrataList[0].Parent);
 		}
 
 		[Fact]

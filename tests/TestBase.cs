@@ -12,14 +12,13 @@ namespace SpellViewer.Tests
 {
 	/// <summary>
 	/// Each test starts with the built-in data set and no saved spellbooks, in a folder of its
-	/// own in place of the user's application-data folder (Mono reads it from XDG_CONFIG_HOME).
+	/// own in place of the user's application-data folder.
 	/// </summary>
 	public abstract class TestBase
 	{
 		protected TestBase()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "SpellViewerTests", Guid.NewGuid().ToString());
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+			ConfigManager.Folder = Path.Combine(Path.GetTempPath(), "SpellViewerTests", Guid.NewGuid().ToString());
 			ConfigManager.LoadSpellLists();
 			Defaults.Unload();
 			Defaults.Load();

@@ -16,19 +16,24 @@ namespace SpellViewer.Persistence
 		#region Private Members
 
 		private static List<SpellListConfigSection> m_spellLists;
+		private static string m_folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SpellViewer");
 
 		#endregion // Private Members
 
 		#region Public Properties
 
+		/// <summary>
+		/// SpellViewer in the user's application-data folder, unless set (the tests set one of
+		/// their own).
+		/// </summary>
 		public static string Folder
 		{
 			get
 			{
-				string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SpellViewer");
-				Directory.CreateDirectory(folder);
-				return folder;
+				Directory.CreateDirectory(m_folder);
+				return m_folder;
 			}
+			set { m_folder = value; }
 		}
 
 		public static string SpellbooksFile { get { return Path.Combine(Folder, "Spellbooks.xml"); } }
