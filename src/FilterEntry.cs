@@ -65,10 +65,5 @@ namespace SpellViewer.ViewModel
 		{
 			return (showHomebrew || !IsHomebrew) && (showUnearthedArcana || !IsUnearthedArcana);
 		}
-
-		public override string ToString()
-		{
-			return Name;
-		}
 	}
 }

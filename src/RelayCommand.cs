@@ -29,7 +29,7 @@ namespace SpellViewer.ViewModel
 
 		public bool CanExecute(object parameter)
 		{
-			return m_canExecute == null || m_canExecute(parameter);
+			return m_canExecute(parameter);
 		}
 
 		public void Execute(object parameter)

@@ -17,7 +17,7 @@ namespace SpellViewer.ViewModel
 		{
 			m_id = id;
 			// As in the base class, the callback is set only after Current and Max.
-			if (update != null) m_update = c => update(this);
+			m_update = c => update(this);
 		}
 	}
 }

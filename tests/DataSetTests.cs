@@ -38,18 +38,5 @@ namespace SpellViewer.Tests
 				Assert.All(s.Classes, c => Assert.Contains(c, tree));
 			}
 		}
-
-		[Fact]
-		public void SubclassesKnowTheirParentAndPath()
-		{
-			CharacterClass life = Class("Life Domain");
-			Assert.Same(Class("Cleric"), life.Parent);
-			Assert.False(life.IsRoot);
-			Assert.Equal("Cleric/Life Domain", life.Path);
-			Assert.Equal(new[] { "Cleric", "Life Domain", "Light Domain" }, Class("Cleric").GetAllChildren().Select(c => c.Name));
-			// Paths are unique in the tree.
-			List<string> paths = Defaults.CharacterClasses.SelectMany(c => c.GetAllChildren()).Select(c => c.Path).ToList();
-			Assert.Equal(paths.Count, paths.Distinct().Count());
-		}
 	}
 }

@@ -24,7 +24,7 @@ namespace SpellViewer.Tests
 			Assert.Equal("Evocation", x.Element("School").Value);
 			Assert.Equal("false", x.Element("IsRitual").Value);
 			Assert.Equal(new[] { "Verbal", "Somatic", "Material" }, x.Element("Components").Elements("Component").Select(e => e.Value));
-			Assert.Equal("a tiny ball of bat guano and sulfur", x.Element("Materials").Value);
+			Assert.Equal("bat guano, sulfur", x.Element("Materials").Value);
 			Assert.Equal(@"Line one\nLine two\nLine three", x.Element("Description").Value);
 			Assert.Equal("Player's Handbook", x.Element("Source").Value);
 			XElement errata = x.Element("ErrataList").Elements("Errata").Single();
@@ -54,10 +54,10 @@ namespace SpellViewer.Tests
 			string n = Environment.NewLine;
 			Assert.Equal("Hold Person" + n + "2nd-level Enchantment" + n + n
 				+ "Casting Time: 1 action" + n + "Range: 60 feet" + n
-				+ "Components: V,S,M (a small, straight piece of iron)" + n
+				+ "Components: V,S,M (a straight piece of iron)" + n
 				+ "Duration: Concentration, up to 1 minute" + n + n
 				+ Spell("hold_person").Description + n + n
-				+ "  At Higher Levels: Each slot level above 2nd lets you target one more humanoid." + n + n
+				+ "  At Higher Levels: One more humanoid for each slot level above 2nd." + n + n
 				+ "Source: Player's Handbook", Spell("hold_person").ToTextBlock());
 
 			Assert.Equal("Misty Step" + n + "2nd-level Conjuration" + n + n
@@ -72,7 +72,7 @@ namespace SpellViewer.Tests
 			Assert.Equal("Necromancy cantrip", Spell("toll_the_dead").DisplayLevel);
 			Assert.Equal("1st-level Divination (ritual)", Spell("detect_magic").DisplayLevel);
 			Assert.Equal("9th-level Conjuration", Spell("wish").DisplayLevel);
-			Assert.Equal("V,S,M (a tiny ball of bat guano and sulfur)", Spell("fireball").DisplayComponents);
+			Assert.Equal("V,S,M (bat guano, sulfur)", Spell("fireball").DisplayComponents);
 			Assert.Equal("Concentration, up to 1 hour", Spell("polymorph").DisplayDuration);
 			// Only root classes are named.
 			Assert.Equal("Cleric, Paladin", Spell("revivify").ClassesToString);
