@@ -422,9 +422,9 @@ namespace SpellViewer.ViewModel
                   new ObservableCollection<SpellComponent>(s.Components),
                   s.SourceMaterial,
                   s.ErrataList.Select(e => new Errata(e.Month, e.Year, e.Text, null)).ToList());
-            // This is done after Initialize because Initialize resets Classes to an empty
-            // collection. The copy is linked to each class on both sides, as classes save
-            // their spells.
+            // This is done after Initialize because Initialize gives a new spell an empty
+            // Classes collection. The copy is linked to each class on both sides, as classes
+            // save their spells.
             foreach (CharacterClass c in s.Classes)
             {
                 AddClass(c);
@@ -485,8 +485,8 @@ namespace SpellViewer.ViewModel
             {
                 this.ErrataList = new ObservableCollection<Errata>();
             }
-            // Classes always start empty here, so CopyFrom drops the target's class links.
-            Classes = new ObservableCollection<CharacterClass>();
+            // A new spell starts with no classes; CopyFrom keeps the target's class links.
+            if (Classes == null) Classes = new ObservableCollection<CharacterClass>();
             // Setup links
             foreach (Errata e in ErrataList) { e.Parent = this;  }
         }

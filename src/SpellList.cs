@@ -152,7 +152,7 @@ namespace SpellViewer.ViewModel
 				Spell spell = Spells.SingleOrDefault(x => x.ID == index);
 				if (null != spell)
 				{
-					spell = value;
+					Spells[Spells.IndexOf(spell)] = value;
 				}
 				NotifyPropertyChanged("Spells");
 			}

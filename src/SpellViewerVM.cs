@@ -558,7 +558,7 @@ namespace SpellViewer.ViewModel
 			SpellBeingEdited.UpdateErrata();
 		}
 
-		private bool CanRemoveErrata() { return ((SpellBeingEdited == null) || (SpellBeingEdited.ErrataList.Count > 0)); }
+		private bool CanRemoveErrata() { return ((SpellBeingEdited != null) && (SpellBeingEdited.ErrataList.Count > 0)); }
 		private void RemoveErrataFromSpell()
 		{
 			// Errata are removed from the end, so the most recently added entry goes first.

@@ -46,6 +46,12 @@ namespace SpellViewer.Tests
 			copy.ErrataList[0].Text = "Changed";
 			Assert.NotEqual("Changed", missile.ErrataList[0].Text);
 			Assert.Same(copy, copy.ErrataList[0].Parent);
+
+			// An edited copy applied back keeps the original's class links.
+			copy.Description = "Edited";
+			missile.CopyFrom(copy);
+			Assert.Equal("Edited", missile.Description);
+			Assert.Equal(copy.Classes, missile.Classes);
 		}
 
 		[Fact]
