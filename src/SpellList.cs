@@ -144,12 +144,12 @@ namespace SpellViewer.ViewModel
 			}
 		}
 
-		public Spell this[string index]
+		public Spell this[string id]
 		{
-			get { return Spells.SingleOrDefault(s => s.ID == index); }
+			get { return Spells.SingleOrDefault(s => s.ID == id); }
 			set
 			{
-				Spell spell = Spells.SingleOrDefault(x => x.ID == index);
+				Spell spell = Spells.SingleOrDefault(x => x.ID == id);
 				if (null != spell)
 				{
 					Spells[Spells.IndexOf(spell)] = value;
@@ -196,7 +196,7 @@ namespace SpellViewer.ViewModel
 		/// </summary>
 		/// <param name="name">The name of the spell list</param>
 		/// <param name="readOnly">Indicates whether or not the spell list can be modified once created.</param>
-		/// <param name="list">The master list of spells.</param>
+		/// <param name="spells">The master list of spells.</param>
 		public SpellList(string name, bool readOnly, ObservableCollection<Spell> spells)
 		{
 			// Name is set while m_config is still null, so the setter does not save anything yet;
@@ -1000,12 +1000,12 @@ namespace SpellViewer.ViewModel
 			// PreparedSpells are shown.
 			if (FilterPreparedFlag)
 			{
-				var src = e as Spell;
-				if (null == src)
+				var spell = e as Spell;
+				if (null == spell)
 				{
 					return false;
 				}
-				return PreparedSpells.Any(s => s.ID == src.ID);
+				return PreparedSpells.Any(s => s.ID == spell.ID);
 			}
 			return true;
 		}

@@ -955,13 +955,13 @@ namespace SpellViewer.ViewModel
 		{
 			if (!String.IsNullOrEmpty(NameFilter))
 			{
-				Spell src = e as Spell;
-				if (src == null)
+				Spell spell = e as Spell;
+				if (spell == null)
 					return false;
 
 				// This is a case-insensitive substring match using the current culture. A null or
 				// empty NameFilter lets every spell through.
-				if (src.Name.IndexOf(NameFilter, StringComparison.CurrentCultureIgnoreCase) > -1)
+				if (spell.Name.IndexOf(NameFilter, StringComparison.CurrentCultureIgnoreCase) > -1)
 				{
 					return true;
 				}
@@ -980,8 +980,8 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterByLevel(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			if (!LevelFilter.Any(f => f.Value))
@@ -989,7 +989,7 @@ namespace SpellViewer.ViewModel
 			// The flag list is indexed by spell level: index 0 is "Cantrips" and index n is the
 			// nth-level flag, so the ten flags built in InitializeFilters must stay in level
 			// order. A Level outside 0 to 9 throws ArgumentOutOfRangeException.
-			return LevelFilter[src.Level].Value;
+			return LevelFilter[spell.Level].Value;
 		}
 
 		private void ApplyClassFilter()
@@ -998,8 +998,8 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterByClass(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			// If no class or subclass anywhere in the tree is checked, the class filter passes
@@ -1007,7 +1007,7 @@ namespace SpellViewer.ViewModel
 			// checked.
 			if (!CharacterClasses.Any(c => c.AnyChecked()))
 				return true;
-			return src.Classes.Any(c => c.IsChecked.Value);
+			return spell.Classes.Any(c => c.IsChecked.Value);
 		}
 
 		private void ApplySchoolFilter()
@@ -1016,14 +1016,14 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterBySchool(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			if (!SpellSchools.Any(f => f.IsChecked))
 				return true;
 
-			return SpellSchools.Any(s => s.Name == src.School && s.IsChecked);
+			return SpellSchools.Any(s => s.Name == spell.School && s.IsChecked);
 		}
 
 		private void ApplyComponentFilter()
@@ -1032,8 +1032,8 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterByComponent(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			// In the lenient mode, a spell passes if it has at least one checked component. If no
@@ -1042,7 +1042,7 @@ namespace SpellViewer.ViewModel
 			{
 				if (!SpellComponents.Any(f => f.IsChecked))
 					return true;
-				return SpellComponents.Any(f => f.IsChecked && src.Components.Contains(f));
+				return SpellComponents.Any(f => f.IsChecked && spell.Components.Contains(f));
 			}
 			else
 			{
@@ -1053,11 +1053,11 @@ namespace SpellViewer.ViewModel
 				// carrying none of the listed components pass.
 				foreach (SpellComponent f in SpellComponents)
 				{
-					if (f.IsChecked && src.Components.Contains(f))
+					if (f.IsChecked && spell.Components.Contains(f))
 					{
 						continue;
 					}
-					else if (!f.IsChecked && !src.Components.Contains(f))
+					else if (!f.IsChecked && !spell.Components.Contains(f))
 					{
 						continue;
 					}
@@ -1074,13 +1074,13 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterBySource(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			if (!SpellSources.Any(f => f.IsChecked))
 				return true;
-			return SpellSources.Any(f => f.IsChecked && f.Name == src.SourceMaterial);
+			return SpellSources.Any(f => f.IsChecked && f.Name == spell.SourceMaterial);
 		}
 
 		private void ApplyHomebrewFilter()
@@ -1089,15 +1089,15 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterByHomebrew(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			if (!ShowHBFilterOptions)
 			{
 				// Sources are matched by name, and the first match wins. A spell whose source name
 				// is not in SpellSources is never hidden by this filter.
-				SpellSource source = SpellSources.FirstOrDefault(s => s.Name == src.SourceMaterial);
+				SpellSource source = SpellSources.FirstOrDefault(s => s.Name == spell.SourceMaterial);
 				if (source != null && source.IsHomebrew)
 					return false;
 			}
@@ -1110,15 +1110,15 @@ namespace SpellViewer.ViewModel
 		}
 		private bool FilterByUnearthedArcana(object e)
 		{
-			Spell src = e as Spell;
-			if (src == null)
+			Spell spell = e as Spell;
+			if (spell == null)
 				return false;
 
 			if (!ShowUAFilterOptions)
 			{
 				// Same matching as the homebrew filter: a source name that is unknown or unmatched
 				// keeps the spell.
-				SpellSource source = SpellSources.FirstOrDefault(s => s.Name == src.SourceMaterial);
+				SpellSource source = SpellSources.FirstOrDefault(s => s.Name == spell.SourceMaterial);
 				if (source != null && source.IsUnearthedArcana)
 					return false;
 			}
@@ -1191,7 +1191,7 @@ namespace SpellViewer.ViewModel
 
 		private RelayCommand 
 			m_addSpellbookCommand, m_deleteSpellbookCommand, m_duplicateSpellbookCommand,
-			m_removeSpellFromSpellbook, m_addSpellToSpellbook;
+			m_removeSpellFromSpellbookCommand, m_addSpellToSpellbookCommand;
 
 		public ICommand AddSpellbookCommand
 		{
@@ -1230,22 +1230,22 @@ namespace SpellViewer.ViewModel
 		{
 			get
 			{
-				if (m_removeSpellFromSpellbook == null)
-					m_removeSpellFromSpellbook = new RelayCommand(
+				if (m_removeSpellFromSpellbookCommand == null)
+					m_removeSpellFromSpellbookCommand = new RelayCommand(
 						param => RemoveSpellFromSpellbook(),
 						param => CanRemoveSpellFromSpellbook());
-				return m_removeSpellFromSpellbook;
+				return m_removeSpellFromSpellbookCommand;
 			}
 		}
 		public ICommand AddSpellToSpellbookCommand
 		{
 			get
 			{
-				if (m_addSpellToSpellbook == null)
-					m_addSpellToSpellbook = new RelayCommand(
+				if (m_addSpellToSpellbookCommand == null)
+					m_addSpellToSpellbookCommand = new RelayCommand(
 						param => AddSpellToSpellbook(param),
 						param => CanAddSpellToSpellbook(param));
-				return m_addSpellToSpellbook;
+				return m_addSpellToSpellbookCommand;
 			}
 		}
 
@@ -1284,13 +1284,13 @@ namespace SpellViewer.ViewModel
 		private void DeleteSpellbook(object obj)
 		{
 			if (obj == null) return;
-			SpellList src = obj as SpellList;
+			SpellList spellbook = obj as SpellList;
 			// Both indexes are taken before Remove, because removal shifts every later tab down by
 			// one. Example with tabs 0 to 3: with 2 selected, removing 1 gives newIndex 1, so the
 			// same tab stays selected. With 2 selected, removing 2 selects tab 1. With 1 selected,
 			// removing 3 leaves the selection at 1.
 			int newIndex = 0;
-			int removingIndex = SpellLists.IndexOf(src);
+			int removingIndex = SpellLists.IndexOf(spellbook);
 			int currentIndex = SpellLists.IndexOf(SelectedTab);
 			if (currentIndex < removingIndex)
 				newIndex = currentIndex;
@@ -1299,8 +1299,8 @@ namespace SpellViewer.ViewModel
 			// Removing the first tab while it is selected would give -1, so the index is clamped
 			// to 0.
 			newIndex = (newIndex < 0) ? 0 : newIndex;
-			src.RemoveSpellbookConfig();
-			SpellLists.Remove(src);
+			spellbook.RemoveSpellbookConfig();
+			SpellLists.Remove(spellbook);
 
 			if (newIndex != currentIndex)
 				SelectedTab = SpellLists[newIndex];
