@@ -35,8 +35,7 @@ namespace SpellViewer.ViewModel
             // always resolves to the earlier root's entry.
             foreach (CharacterClass cc in CharacterClasses)
             {
-                List<CharacterClass> subclasses = cc.GetAllChildren();
-                CharacterClass c = subclasses.FirstOrDefault(t => t.Name == name);
+                CharacterClass c = cc.GetAllChildren().FirstOrDefault(t => t.Name == name);
                 if (c != null) return c;
             }
             // When nothing matches, the user sees a message box and the caller gets null, so

@@ -236,9 +236,8 @@ namespace SpellViewer.ViewModel
             set
             {
                 int l;
-                bool result = int.TryParse(value, out l);
                 // Text that does not parse as a number is ignored, and Level keeps its old value.
-                if (result) { this.Level = l; }
+                if (int.TryParse(value, out l)) { this.Level = l; }
             }
         }
 
@@ -505,15 +504,14 @@ namespace SpellViewer.ViewModel
             e.Add(new XElement("IsRitual", this.Ritual));
             e.Add(new XElement("CastingTime", this.CastingTime));
             e.Add(new XElement("Range", this.Range));
-            // Passing an XElement to the XElement constructor adds a copy of that element.
-            e.Add(new XElement(this.ConvertComponentsToXML()));
+            e.Add(this.ConvertComponentsToXML());
             e.Add(new XElement("Materials", this.Material));
             e.Add(new XElement("Duration", this.Duration));
             e.Add(new XElement("HasConcentration", this.Concentration));
             e.Add(new XElement("Description", this.FormatDescriptionForXML()));
             e.Add(new XElement("HigherLevel", this.HigherLevel));
             e.Add(new XElement("Source", this.m_source));
-            e.Add(new XElement(this.ConvertErrataToXML()));
+            e.Add(this.ConvertErrataToXML());
             // Each class is written as a separate Class element holding its Path.
             e.Add(new XElement("Classes", this.ConvertClassesToXML()));
             return e;

@@ -458,8 +458,7 @@ namespace SpellViewer.ViewModel
 					}
 					else
 					{
-						var s = new SpellSlotCounter(SetSpellSlotsConfig,id, curInt, maxInt);
-						SpellSlots.Add(s);
+						SpellSlots.Add(new SpellSlotCounter(SetSpellSlotsConfig,id, curInt, maxInt));
 					}
 				}
 			}
@@ -535,8 +534,7 @@ namespace SpellViewer.ViewModel
 					else
 					{
 						Spell spell = GetSpellByID(id);
-						InnateSpellCounter suc = new InnateSpellCounter(SetInnateSpellsConfig, spell,curInt, maxInt);
-						InnateSpells.Add(suc);
+						InnateSpells.Add(new InnateSpellCounter(SetInnateSpellsConfig, spell,curInt, maxInt));
 					}
 				}
 			}
@@ -561,7 +559,7 @@ namespace SpellViewer.ViewModel
 		public SpellList(SpellList list)
 		{
 			//  Set some defaults:
-			Name = new string(list.Name.ToArray());
+			Name = list.Name;
 			ReadOnly = false;
 			// The new collection holds the same Spell objects as the source list; only the
 			// collection is new.
@@ -690,8 +688,7 @@ namespace SpellViewer.ViewModel
 		{
 			// SingleOrDefault throws if two spells share an ID; AddSpell keeps IDs unique by
 			// checking Contains first.
-			var spell = Spells.SingleOrDefault(s => s.ID == id);
-			return spell;
+			return Spells.SingleOrDefault(s => s.ID == id);
 		}
 
 		/// <summary>
@@ -799,10 +796,8 @@ namespace SpellViewer.ViewModel
 		{
 			// A new innate spell starts at 1 current use out of 1 maximum, in both the counter and
 			// the config.
-			var suc = new InnateSpellCounter(SetInnateSpellsConfig, spell, 1, 1);
-
 			//  Add to the counter list:
-			InnateSpells.Add(suc);
+			InnateSpells.Add(new InnateSpellCounter(SetInnateSpellsConfig, spell, 1, 1));
 			//  Add to the config collection
 			m_config.Innate.Add(new SpellUsageConfigSection(spell.ID, 1, 1));
 			UpdateConfig();
@@ -880,8 +875,7 @@ namespace SpellViewer.ViewModel
 
 		public void ExportSpellListToXML(string file)
 		{
-			var doc = new XDocument(SpellListToXML());
-			doc.Save(file);
+			new XDocument(SpellListToXML()).Save(file);
 		}
 
 		public void ExportSpellListToText(string file)

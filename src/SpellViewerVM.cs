@@ -1256,8 +1256,7 @@ namespace SpellViewer.ViewModel
 		/// </summary>
 		private void AddSpellbook()
 		{
-			SpellList l = new SpellList("Spellbook", false, new ObservableCollection<Spell>());
-			SpellLists.Add(l);
+			SpellLists.Add(new SpellList("Spellbook", false, new ObservableCollection<Spell>()));
 			NotifyPropertyChanged("SpellLists");
 		}
 
@@ -1270,8 +1269,7 @@ namespace SpellViewer.ViewModel
 		private void DuplicateSpellbook(object obj)
 		{
 			if (obj == null) return;
-			SpellList selectedSpellbook = obj as SpellList;
-			svm.DuplicateSpellbook(selectedSpellbook);
+			svm.DuplicateSpellbook(obj as SpellList);
 			NotifyPropertyChanged("SpellLists");
 		}
 
@@ -1544,7 +1542,6 @@ namespace SpellViewer.ViewModel
 			dlg.FilterIndex = 0;
 			dlg.RestoreDirectory = true;
 			bool? result = dlg.ShowDialog();
-			SpellList listToImport;
 			if (result == true)
 			{
 				// A missing file is reported and the import is abandoned before XDocument.Load
@@ -1555,8 +1552,7 @@ namespace SpellViewer.ViewModel
 					return;
 				}
 				// The imported list is appended as a new tab and selected at once.
-				listToImport = new SpellList(this.svm, XDocument.Load(dlg.FileName));
-				SpellLists.Add(listToImport);
+				SpellLists.Add(new SpellList(this.svm, XDocument.Load(dlg.FileName)));
 				SelectedTab = SpellLists[SpellLists.Count - 1];
 			}
 		}
